@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,6 +17,7 @@ namespace cupd.Tests
     /// </summary>
     public class MainFormTests : IDisposable
     {
+        private const string kSetupFailed = "Error occured while updating application";
         private readonly string iFolder = Path.Combine(Path.GetTempPath(), "cupd-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> iPrompts = new List<string>();
         private string iSetup;
@@ -98,6 +100,11 @@ namespace cupd.Tests
             return lEnded;
         }
 
+        private static IEnumerable<T> Find<T>(Control aParent) where T : Control
+        {
+            return aParent.Controls.OfType<T>().Concat(aParent.Controls.Cast<Control>().SelectMany(Find<T>));
+        }
+
         [Fact]
         public void UpdateRunsSetupsSilentlySkipsMissingAndStartsApplication()
         {
@@ -105,6 +112,104 @@ namespace cupd.Tests
             Assert.Equal(new[] { "/S /D=" + iFolder }, Lines("setup.log"));
             Assert.Equal(new[] { "started" }, Lines("app.log"));
             Assert.Empty(iPrompts);
+        }
+
+        [Fact]
+        public void FailedSetupIsRetriedInteractivelyOrDeleted()
+        {
+            Assert.True(RunForm(new MainForm(Arguments("[ \"$1\" != /S ]")), new[] { DialogResult.Yes }));
+            Assert.Equal(new[] { kSetupFailed }, iPrompts);
+            Assert.Equal(new[] { "/S /D=" + iFolder, "" }, Lines("setup.log"));
+            Assert.Equal(new[] { "started" }, Lines("app.log"));
+
+            File.Delete(FolderFile("app.log"));
+            iPrompts.Clear();
+            Assert.True(RunForm(new MainForm(Arguments("exit 1")), new[] { DialogResult.No }));
+            Assert.Equal(new[] { kSetupFailed }, iPrompts);
+            Assert.False(File.Exists(iSetup));
+            Assert.Empty(Lines("app.log"));
+        }
+
+        [Fact]
+        public void RunningApplicationIsAskedToCloseAndCancelStopsUpdate()
+        {
+            string[] lArgs = Arguments("exit 0");
+            var lHeld = new ManualResetEvent(false);
+            var lQuit = new ManualResetEvent(false);
+            var lApplication = new Thread(() =>
+            {
+                using (var lMutex = new Mutex(true, "Global\\" + lArgs[1]))
+                {
+                    lHeld.Set();
+                    lQuit.WaitOne();
+                    lMutex.ReleaseMutex();
+                }
+            });
+            lApplication.Start();
+            lHeld.WaitOne();
+            try
+            {
+                Assert.True(RunForm(new MainForm(lArgs), new[] { DialogResult.Cancel }));
+            }
+            finally
+            {
+                lQuit.Set();
+                lApplication.Join();
+            }
+            Assert.Equal(new[] { "Application is running" }, iPrompts);
+            Assert.Empty(Lines("setup.log"));
+            Assert.Empty(Lines("app.log"));
+        }
+
+        [Fact]
+        public void BadUsageShowsMessageAndEnds()
+        {
+            string[] lArgs = Arguments("exit 0");
+            foreach (string lArguments in new[] { "\"" + lArgs[0] + "\" " + lArgs[1] + " \"" + FolderFile("missing.exe") + "\"", "\"" + lArgs[0] + "\"" })
+            {
+                using (Process lUpdater = Process.Start("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cupd.exe") + "\" " + lArguments))
+                {
+                    string lPrompt = Run("timeout", "20 xdotool search --sync --onlyvisible --name \"bad usage\"").Trim();
+                    Assert.NotEqual("", lPrompt);
+                    Run("xdotool", "windowfocus " + lPrompt + " key Return");
+                    Assert.True(lUpdater.WaitForExit(20000));
+                    Assert.Equal(1, lUpdater.ExitCode);
+                }
+            }
+            Assert.Empty(Lines("setup.log"));
+            Assert.Empty(Lines("app.log"));
+        }
+
+        [Fact]
+        public void ShiftAtStartShowsDebugLogAndWaitsForExitButton()
+        {
+            MainForm lForm;
+            using (var lWindow = new Form { StartPosition = FormStartPosition.Manual, Bounds = new System.Drawing.Rectangle(0, 0, 200, 200) })
+            {
+                lWindow.Show();
+                Application.DoEvents();
+                Run("xdotool", "mousemove 100 100 keydown shift");
+                for (Stopwatch lClock = Stopwatch.StartNew(); (Control.ModifierKeys & Keys.Shift) == 0 && lClock.ElapsedMilliseconds < 5000; )
+                {
+                    Application.DoEvents();
+                }
+                lForm = new MainForm(Arguments("exit 0"));
+                Run("xdotool", "keyup shift");
+            }
+            ListBox lLog = Find<ListBox>(lForm).Single();
+            bool lClicked = false;
+            Assert.True(RunForm(lForm, new DialogResult[0], () =>
+            {
+                if (!lClicked && lLog.Items.Contains("Worker.Completed: waiting for the user to press Exit button..."))
+                {
+                    lClicked = true;
+                    Find<Button>(lForm).Single(aButton => aButton.Text == "Exit updater").PerformClick();
+                }
+            }));
+            Assert.True(lClicked);
+            Assert.Contains("Worker.DoWork: file does not exists, skipping", lLog.Items.Cast<string>());
+            Assert.Equal(new[] { "" }, Lines("setup.log"));
+            Assert.Equal(new[] { "started" }, Lines("app.log"));
         }
     }
 }
