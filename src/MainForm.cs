@@ -81,7 +81,7 @@ namespace cupd
                 lSetup.StartInfo.FileName = aPath;
                 if (aSilent && !iDebugMode)
                 {
-                    lSetup.StartInfo.Arguments = "/S /D=\"" + Path.GetDirectoryName(iExePath) + "\"";
+                    lSetup.StartInfo.Arguments = "/S /D=" + Path.GetDirectoryName(iExePath);
                 }
                 Log("RunSetup: exec " + aPath + " " + lSetup.StartInfo.Arguments);
                 lSetup.StartInfo.UseShellExecute = true;
@@ -157,6 +157,7 @@ namespace cupd
                 }
             }
             Log("Worker.DoWork: application is not running, good");
+            lResult = false;
 
             using (TextReader lReader = new StreamReader(iSetupPath))
             {
@@ -256,6 +257,16 @@ namespace cupd
         private void iWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Log("Worker.Completed: enter");
+            if (e.Error != null)
+            {
+                Log("Worker.Completed: " + e.Error);
+                MessageBox.Show(
+                    this,
+                    "Update failed: " + e.Error.Message,
+                    "Error occured while updating application",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Error);
+            }
             if (iDebugMode)
             {
                 Log("Worker.Completed: waiting for the user to press Exit button...");

@@ -128,6 +128,14 @@ namespace cupd.Tests
             Assert.Equal(new[] { kSetupFailed }, iPrompts);
             Assert.False(File.Exists(iSetup));
             Assert.Empty(Lines("app.log"));
+
+            // A setup that cannot be started is reported, not passed over in silence
+            iPrompts.Clear();
+            string[] lArgs = Arguments("exit 0");
+            Run("chmod", "-x " + iSetup);
+            Assert.True(RunForm(new MainForm(lArgs), new[] { DialogResult.OK }));
+            Assert.Equal(new[] { kSetupFailed }, iPrompts);
+            Assert.Empty(Lines("app.log"));
         }
 
         [Fact]
