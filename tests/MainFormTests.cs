@@ -42,6 +42,18 @@ namespace cupd.Tests
             return File.Exists(FolderFile(aName)) ? File.ReadAllLines(FolderFile(aName)) : new string[0];
         }
 
+        /// <summary>
+        /// Lines of app.log once the application, which the updater starts without waiting, has written it
+        /// </summary>
+        private string[] StartedLines()
+        {
+            for (Stopwatch lClock = Stopwatch.StartNew(); !File.Exists(FolderFile("app.log")) && lClock.ElapsedMilliseconds < 10000; )
+            {
+                Thread.Sleep(100);
+            }
+            return Lines("app.log");
+        }
+
         private static string Run(string aProgram, string aArguments)
         {
             using (Process lProcess = Process.Start(new ProcessStartInfo(aProgram, aArguments) { UseShellExecute = false, RedirectStandardOutput = true }))
@@ -110,7 +122,7 @@ namespace cupd.Tests
         {
             Assert.True(RunForm(new MainForm(Arguments("exit 0")), new DialogResult[0]));
             Assert.Equal(new[] { "/S /D=" + iFolder }, Lines("setup.log"));
-            Assert.Equal(new[] { "started" }, Lines("app.log"));
+            Assert.Equal(new[] { "started" }, StartedLines());
             Assert.Empty(iPrompts);
         }
 
@@ -120,7 +132,7 @@ namespace cupd.Tests
             Assert.True(RunForm(new MainForm(Arguments("[ \"$1\" != /S ]")), new[] { DialogResult.Yes }));
             Assert.Equal(new[] { kSetupFailed }, iPrompts);
             Assert.Equal(new[] { "/S /D=" + iFolder, "" }, Lines("setup.log"));
-            Assert.Equal(new[] { "started" }, Lines("app.log"));
+            Assert.Equal(new[] { "started" }, StartedLines());
 
             File.Delete(FolderFile("app.log"));
             iPrompts.Clear();
@@ -217,7 +229,7 @@ namespace cupd.Tests
             Assert.True(lClicked);
             Assert.Contains("Worker.DoWork: file does not exists, skipping", lLog.Items.Cast<string>());
             Assert.Equal(new[] { "" }, Lines("setup.log"));
-            Assert.Equal(new[] { "started" }, Lines("app.log"));
+            Assert.Equal(new[] { "started" }, StartedLines());
         }
     }
 }
