@@ -75,7 +75,7 @@ namespace cupd
         int RunSetup(Boolean aSilent, string aPath)
         {
             Log("RunSetup: enter");
-            int iSetupResult = 0;
+            int lSetupResult = 0;
             using (Process lSetup = new Process())
             {
                 lSetup.StartInfo.FileName = aPath;
@@ -93,10 +93,10 @@ namespace cupd
                 lSetup.Start();
                 Log("RunSetup: waiting for exit");
                 lSetup.WaitForExit();
-                iSetupResult = lSetup.ExitCode;
+                lSetupResult = lSetup.ExitCode;
             }
-            Log("RunSetup: leave [" + iSetupResult + "]");
-            return iSetupResult;
+            Log("RunSetup: leave [" + lSetupResult + "]");
+            return lSetupResult;
         }
 
         /// <summary>
