@@ -107,6 +107,10 @@ namespace cupd.Tests
                     }
                 };
                 lTimer.Start();
+                // Mono raises Load, which starts the worker, before it records the thread of a form whose
+                // handle is created by Application.Run: the worker's first Log would then not be invoked on
+                // the form's thread, and Xlib, used from two threads, could hang or abort the test host
+                Assert.NotEqual(IntPtr.Zero, aForm.Handle);
                 Application.Run(aForm);
             }
             return lEnded;
